@@ -205,7 +205,7 @@ namespace DiskCardGame
 
         public IEnumerator OnTrigger(Trigger trigger, params object[] otherArgs)
         {
-            foreach (TriggerReceiver receiver in receivers.Where(r => r.RespondsToTrigger(trigger, otherArgs)).ToList())
+            foreach (TriggerReceiver receiver in receivers.Where(r => r.RespondsToTrigger(trigger, otherArgs)))
             {
                 yield return receiver.OnTrigger(trigger, otherArgs);
             }

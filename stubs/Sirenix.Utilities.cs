@@ -6,13 +6,12 @@ namespace Sirenix.Utilities
 {
     public static class LinqExtensions
     {
-        public static IEnumerable<T> ForEach<T>(this IEnumerable<T> source, Action<T> action)
+        public static void ForEach<T>(this IEnumerable<T> source, Action<T> action)
         {
             foreach (T item in source)
             {
                 action(item);
             }
-            return source;
         }
     }
 }

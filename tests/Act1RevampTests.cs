@@ -16,7 +16,7 @@ namespace Act1Revamp.Tests
         // MoveBeside sigil that the plug-in removes.
         static Act1RevampTests()
         {
-            CardManager.BaseGameCards.CardByName("Pronghorn").abilities.Add(Ability.MoveBeside);
+            Get("Pronghorn").abilities.Add(Ability.MoveBeside);
             Singleton<TurnManager>.Instance.IsPlayerTurn = true;
             typeof(Act1Revamp).GetMethod("Awake", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(new Act1Revamp(), null);
         }
@@ -27,6 +27,11 @@ namespace Act1Revamp.Tests
         {
             board.StartCoroutine(board.ResolveCardOnBoard(card, new CardSlot(), 0.1f, null, true));
             return card;
+        }
+
+        private static CardInfo Get(string name)
+        {
+            return CardManager.BaseGameCards.CardByName(name);
         }
 
         private static PlayableCard Card(string name, params Ability[] abilities)
@@ -51,7 +56,6 @@ namespace Act1Revamp.Tests
         [Fact]
         public void StatRebalances()
         {
-            CardInfo Get(string name) => CardManager.BaseGameCards.CardByName(name);
             Assert.Equal((0, 2), (Get("Kingfisher").cost, Get("Kingfisher").bonesCost));
             Assert.Equal((2, 0), (Get("Vulture").cost, Get("Vulture").bonesCost));
             Assert.Equal((2, 2), (Get("Alpha").cost, Get("Alpha").baseAttack));
@@ -64,7 +68,6 @@ namespace Act1Revamp.Tests
         [Fact]
         public void SigilRedesigns()
         {
-            CardInfo Get(string name) => CardManager.BaseGameCards.CardByName(name);
             Assert.Equal(new[] { Ability.BoneKing }, Get("Elk").abilities);
             Assert.Equal(new[] { Ability.SplitStrike }, Get("Pronghorn").abilities);
             Assert.Equal(new[] { Ability.AddRandomAbility, Ability.AddRandomAbility }, Get("Amalgam").abilities);
@@ -118,7 +121,7 @@ namespace Act1Revamp.Tests
         [Fact]
         public void AmalgamRollsTwoDifferentLearnedSigilsOnce()
         {
-            PlayableCard amalgam = Resolve(new PlayableCard { Info = CardManager.BaseGameCards.CardByName("Amalgam") });
+            PlayableCard amalgam = Resolve(new PlayableCard { Info = Get("Amalgam") });
             Ability[] rolled = amalgam.TemporaryMods.SelectMany(m => m.abilities).ToArray();
             Assert.Equal(2, rolled.Distinct().Count());
             Assert.DoesNotContain(Ability.AddRandomAbility, rolled);
