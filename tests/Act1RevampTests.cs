@@ -3,7 +3,6 @@ using HarmonyLib;
 using InscryptionAPI.Card;
 using System.Linq;
 using System.Reflection;
-using UnityEngine;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
