@@ -384,12 +384,16 @@ namespace Act1Revamp
                     {
                         card.AddPermanentBehaviour<Daus>();
                     }
-                    // Drawn triggers are fired here for cards that respond to them, after the card
-                    // is already on the board.
-                    if (card.TriggerHandler.RespondsToTrigger(Trigger.Drawn, Array.Empty<object>()))
+                    // Resolve triggers are fired here for cards that respond to them, after the card
+                    // is already on the board, and the other board cards are told it resolved.
+                    if (card.TriggerHandler.RespondsToTrigger(Trigger.ResolveOnBoard, Array.Empty<object>()))
                     {
-                        yield return card.TriggerHandler.OnTrigger(Trigger.Drawn, Array.Empty<object>());
+                        yield return card.TriggerHandler.OnTrigger(Trigger.ResolveOnBoard, Array.Empty<object>());
                     }
+                    yield return Singleton<GlobalTriggerHandler>.Instance.TriggerCardsOnBoard(Trigger.OtherCardResolve, false, new object[]
+                    {
+                        card
+                    });
                     yield return Singleton<GlobalTriggerHandler>.Instance.TriggerCardsOnBoard(Trigger.CardGainedSigil, false, new object[]
                     {
                         card
@@ -502,6 +506,16 @@ namespace Act1Revamp
                         // roll starts.
                         yield return new WaitForSeconds(0.5f);
                     }
+                    // After all rolls the card's resolve triggers fire, with its new sigils, and the
+                    // other board cards are told it resolved.
+                    if (card.TriggerHandler.RespondsToTrigger(Trigger.ResolveOnBoard, Array.Empty<object>()))
+                    {
+                        yield return card.TriggerHandler.OnTrigger(Trigger.ResolveOnBoard, Array.Empty<object>());
+                    }
+                    yield return Singleton<GlobalTriggerHandler>.Instance.TriggerCardsOnBoard(Trigger.OtherCardResolve, false, new object[]
+                    {
+                        card
+                    });
                     // Board cards are told once, after all rolls, that this card gained sigils.
                     yield return Singleton<GlobalTriggerHandler>.Instance.TriggerCardsOnBoard(Trigger.CardGainedSigil, false, new object[]
                     {

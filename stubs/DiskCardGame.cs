@@ -1,6 +1,7 @@
-// Stand-in for the game itself: its card catalogue and abilities, the board's resolve routine,
-// playable cards with their trigger handlers, the bell (Daus) behaviour, the save file and the
-// seeded random. Animations and OnPlayed belong to the renderer and the game, and do nothing here.
+// Stand-in for the game itself: its card catalogue and abilities, the board's resolve routine and
+// the cards on it, which hear each trigger sent to the board, playable cards with their trigger
+// handlers, the bell (Daus) behaviour, the save file and the seeded random. Animations and
+// OnPlayed belong to the renderer and the game, and do nothing here.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -26,7 +27,7 @@ namespace DiskCardGame
 
     public enum Trigger
     {
-        Drawn, CardGainedSigil
+        Drawn, CardGainedSigil, ResolveOnBoard, OtherCardResolve
     }
 
     public enum SpecialTriggeredAbility
@@ -118,7 +119,10 @@ namespace DiskCardGame
         public IEnumerator TriggerCardsOnBoard(Trigger trigger, bool triggerFacingDown, params object[] otherArgs)
         {
             NumTriggersThisBattle++;
-            yield break;
+            foreach (PlayableCard card in Singleton<BoardManager>.Instance.CardsOnBoard.ToList())
+            {
+                yield return card.TriggerHandler.OnTrigger(trigger, otherArgs);
+            }
         }
     }
 
@@ -135,10 +139,16 @@ namespace DiskCardGame
     public class BoardManager : Singleton<BoardManager>
     {
         public List<CardInfo> playerCardsPlayedThisRound = new List<CardInfo>();
+        public List<PlayableCard> CardsOnBoard = new List<PlayableCard>();
 
         public IEnumerator ResolveCardOnBoard(PlayableCard card, CardSlot slot, float tweenLength, Action landOnBoardCallback, bool resolveTriggers)
         {
             yield return AssignCardToSlot(card, slot, tweenLength, landOnBoardCallback, resolveTriggers);
+            if (resolveTriggers)
+            {
+                yield return card.TriggerHandler.OnTrigger(Trigger.ResolveOnBoard);
+                yield return Singleton<GlobalTriggerHandler>.Instance.TriggerCardsOnBoard(Trigger.OtherCardResolve, false, card);
+            }
             if (Singleton<TurnManager>.Instance.IsPlayerTurn)
             {
                 playerCardsPlayedThisRound.Add(card.Info);
@@ -148,6 +158,10 @@ namespace DiskCardGame
         public IEnumerator AssignCardToSlot(PlayableCard card, CardSlot slot, float transitionDuration, Action tweenCompleteCallback, bool resolveTriggers)
         {
             slot.Card = card;
+            if (!CardsOnBoard.Contains(card))
+            {
+                CardsOnBoard.Add(card);
+            }
             tweenCompleteCallback?.Invoke();
             yield break;
         }

@@ -1,6 +1,8 @@
 using DiskCardGame;
 using HarmonyLib;
 using InscryptionAPI.Card;
+using System.Collections;
+using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using Xunit;
@@ -38,6 +40,23 @@ namespace Act1Revamp.Tests
             CardInfo info = new CardInfo { name = name, baseAttack = 1, baseHealth = 1 };
             info.abilities.AddRange(abilities);
             return new PlayableCard { Info = info };
+        }
+
+        // Hears every trigger that reaches its card.
+        private class Recorder : TriggerReceiver
+        {
+            public List<Trigger> heard = new List<Trigger>();
+
+            public override bool RespondsToTrigger(Trigger trigger, object[] otherArgs)
+            {
+                return true;
+            }
+
+            public override IEnumerator OnTrigger(Trigger trigger, object[] otherArgs)
+            {
+                heard.Add(trigger);
+                yield break;
+            }
         }
 
         [Fact]
@@ -81,19 +100,22 @@ namespace Act1Revamp.Tests
             PlayableCard retaliating = Card("Bell", Ability.ActivatedRetaliate);
             PlayableCard bellist = Card("Bellist");
             bellist.Info.traits.Add(Trait.Bellist);
-            int triggers = Singleton<GlobalTriggerHandler>.Instance.NumTriggersThisBattle;
+            Recorder recorder = new Recorder();
+            bellist.TriggerHandler.receivers.Add(recorder);
             foreach (PlayableCard card in new[] { retaliating, bellist, retaliating })
             {
                 Resolve(card);
             }
             Assert.Single(retaliating.TriggerHandler.receivers.OfType<Daus>());
             Assert.Same(bellist, Assert.Single(bellist.TriggerHandler.receivers.OfType<Daus>()).PlayableCard);
-            Assert.Equal(triggers + 3, Singleton<GlobalTriggerHandler>.Instance.NumTriggersThisBattle);
+            // The bellist hears its own resolve, then the other bell card's.
+            Assert.Equal(new[] { Trigger.ResolveOnBoard, Trigger.OtherCardResolve, Trigger.CardGainedSigil, Trigger.OtherCardResolve, Trigger.CardGainedSigil }, recorder.heard);
             Assert.Contains(bellist.Info, board.playerCardsPlayedThisRound);
 
             PlayableCard plain = Resolve(Card("Plain"));
             Assert.Empty(plain.TriggerHandler.receivers);
-            Assert.Equal(triggers + 3, Singleton<GlobalTriggerHandler>.Instance.NumTriggersThisBattle);
+            Assert.Equal(Trigger.OtherCardResolve, recorder.heard.Last());
+            Assert.Equal(6, recorder.heard.Count);
             Assert.Contains(plain.Info, board.playerCardsPlayedThisRound);
         }
 
@@ -120,7 +142,11 @@ namespace Act1Revamp.Tests
         [Fact]
         public void AmalgamRollsTwoDifferentLearnedSigilsOnce()
         {
-            PlayableCard amalgam = Resolve(new PlayableCard { Info = Get("Amalgam") });
+            PlayableCard amalgam = new PlayableCard { Info = Get("Amalgam") };
+            Recorder recorder = new Recorder();
+            amalgam.TriggerHandler.receivers.Add(recorder);
+            Resolve(amalgam);
+            Assert.Equal(new[] { Trigger.ResolveOnBoard, Trigger.OtherCardResolve, Trigger.CardGainedSigil }, recorder.heard);
             Ability[] rolled = amalgam.TemporaryMods.SelectMany(m => m.abilities).ToArray();
             Assert.Equal(2, rolled.Distinct().Count());
             Assert.DoesNotContain(Ability.AddRandomAbility, rolled);
