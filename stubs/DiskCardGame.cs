@@ -27,7 +27,7 @@ namespace DiskCardGame
 
     public enum Trigger
     {
-        Drawn, CardGainedSigil, ResolveOnBoard, OtherCardResolve
+        CardGainedSigil, ResolveOnBoard, OtherCardResolve
     }
 
     public enum SpecialTriggeredAbility
