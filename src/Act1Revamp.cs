@@ -369,11 +369,7 @@ namespace Act1Revamp
 					{
 						card.Anim.PlayLandOnBoardEffects();
 					}
-					Action landOnBoardCallback2 = landOnBoardCallback;
-					if (landOnBoardCallback2 != null)
-					{
-						landOnBoardCallback2();
-					}
+					landOnBoardCallback?.Invoke();
 					card.OnPlayed();
 				}, resolveTriggers);
                 if (resolveTriggers)
@@ -453,11 +449,7 @@ namespace Act1Revamp
                     {
                         card.Anim.PlayLandOnBoardEffects();
                     }
-                    Action landOnBoardCallback2 = landOnBoardCallback;
-                    if (landOnBoardCallback2 != null)
-                    {
-                        landOnBoardCallback2();
-                    }
+                    landOnBoardCallback?.Invoke();
                     card.OnPlayed();
                 }, resolveTriggers);
                 if (resolveTriggers)
