@@ -404,7 +404,6 @@ namespace Act1Revamp
             }
             else 
             { yield return enumerator; }
-            yield break;
         }
 
         [HarmonyPatch(typeof(Daus), "RespondsToOtherCardDealtDamage")]
@@ -522,9 +521,7 @@ namespace Act1Revamp
             else
             {
                 yield return enumerator;
-                yield break;
             }
-            yield break;
         }
 
         private void Awake() // Run at app start
