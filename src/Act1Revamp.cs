@@ -170,8 +170,8 @@ namespace Act1Revamp
 
         private void change_card_MantisGod() // Rebalanced stats for MantisGod
         {
-            CardInfo math = CardManager.BaseGameCards.CardByName("MantisGod");
-            math.baseHealth = 2;
+            CardInfo mantis = CardManager.BaseGameCards.CardByName("MantisGod");
+            mantis.baseHealth = 2;
         }
 
         private void change_card_PeltLice() // Rebalanced stats for PeltLice
@@ -253,8 +253,8 @@ namespace Act1Revamp
 
         private void change_card_Raccoon() // ReBalanced Raccoon
         {
-            CardInfo racoon = CardManager.BaseGameCards.CardByName("Raccoon");
-            racoon.baseHealth = 2;
+            CardInfo raccoon = CardManager.BaseGameCards.CardByName("Raccoon");
+            raccoon.baseHealth = 2;
 
         }
 
@@ -460,7 +460,7 @@ namespace Act1Revamp
                     {
                         // SplitStrike is kept only when the filtered pool is empty, so a card that
                         // already holds every learned sigil still gains one.
-                        Ability defaultAbility = Ability.SplitStrike;
+                        Ability rolledAbility = Ability.SplitStrike;
                         // The seed adds the battle's trigger count to the save's current seed, so
                         // each roll in the same battle differs while a reload of the same state
                         // repeats it.
@@ -475,24 +475,24 @@ namespace Act1Revamp
                         {
                             // SeededRandom.Range takes an exclusive upper bound here, giving an
                             // index from 0 to Count minus 1.
-                            defaultAbility = learnedAbilities[SeededRandom.Range(0, learnedAbilities.Count, randomSeed)];
+                            rolledAbility = learnedAbilities[SeededRandom.Range(0, learnedAbilities.Count, randomSeed)];
                         }
                         card.Anim.PlayTransformAnimation();
                         // Marking the ability hidden makes the check at the top of this method
                         // false on any later resolve of the same card, so the sigils are rolled
                         // only once per card instance.
                         card.Status.hiddenAbilities.Add(Ability.AddRandomAbility);
-                        CardModificationInfo cardModificationInfo = new CardModificationInfo(defaultAbility);
+                        CardModificationInfo rolledMod = new CardModificationInfo(rolledAbility);
                         // Temporary mods are searched before the card info's mods; the first match
                         // supplies the totem and merge flags so the new sigil is shown with the
                         // same origin as the random-sigil ability it replaces.
-                        CardModificationInfo cardModificationInfo2 = card.TemporaryMods.Find((CardModificationInfo x) => x.HasAbility(Ability.AddRandomAbility)) ?? card.Info.Mods.Find((CardModificationInfo x) => x.HasAbility(Ability.AddRandomAbility));
-                        if (cardModificationInfo2 != null)
+                        CardModificationInfo randomSigilMod = card.TemporaryMods.Find((CardModificationInfo x) => x.HasAbility(Ability.AddRandomAbility)) ?? card.Info.Mods.Find((CardModificationInfo x) => x.HasAbility(Ability.AddRandomAbility));
+                        if (randomSigilMod != null)
                         {
-                            cardModificationInfo.fromTotem = cardModificationInfo2.fromTotem;
-                            cardModificationInfo.fromCardMerge = cardModificationInfo2.fromCardMerge;
+                            rolledMod.fromTotem = randomSigilMod.fromTotem;
+                            rolledMod.fromCardMerge = randomSigilMod.fromCardMerge;
                         }
-                        card.AddTemporaryMod(cardModificationInfo);
+                        card.AddTemporaryMod(rolledMod);
                         // The half-second wait lets each transform animation play before the next
                         // roll starts.
                         yield return new WaitForSeconds(0.5f);
