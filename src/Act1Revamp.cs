@@ -11,13 +11,13 @@ using UnityEngine;
 
 namespace Act1Revamp
 {
-    [BepInPlugin("ralvivex.inscryption.actirevamp", "Act1Revamp", "1.0.0")]
+    [BepInPlugin(PluginGuid, PluginName, PluginVersion)]
     [BepInDependency("cyantist.inscryption.api", BepInDependency.DependencyFlags.HardDependency)]
     
     public class Act1Revamp : BaseUnityPlugin
     {
         /// <summary>
-        /// This GUID must match the one given in BepInPlugin above.
+        /// The loader reads these through the BepInPlugin attribute above.
         /// </summary>
         public const string PluginGuid = "ralvivex.inscryption.actirevamp";
         private const string PluginName = "Act1Revamp";
